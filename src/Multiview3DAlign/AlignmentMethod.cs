@@ -1,0 +1,8 @@
+namespace WELDEFEN.App.Multiview3DAlign
+{
+    public enum AlignmentMethod
+    {
+        SeparateAlignment,
+        CombinedAlignment
+    }
+}
