@@ -60,6 +60,7 @@ namespace WELDEFEN.App.Multiview3DAlign
                 Logger.Debug($"Initializing model [{ToString()}]...");
                 Pointclouds = new Pointcloud[4];
                 var fs = Directory.GetFiles(ModelDir, "*.ply");
+                Array.Sort(fs);
                 if (fs.Length != 4) throw new Exception($"Model[{ToString()}] Invalid model directory!");
                 for (int i = 0; i < 4; i++)
                     Pointclouds[i] = new Pointcloud(GObject.ReadPLY(fs[i]));

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Abeo.Controls.Dialogs;
-using LotusAPI.Localization;
 using LotusAPI;
 using LotusAPI.HW;
 
