@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing.Design;
-using System.IO;
 using System.Linq;
 using LotusAPI.Settings;
 
@@ -125,11 +124,11 @@ namespace LotusAPI.Settings
         {
             readonly Property p;
 
-            public Descriptor(Property p) : base(p.Name, Attributes(p)) { this.p = p; }
+            public Descriptor(Property p) : base(p.Name, AttributesOf(p)) { this.p = p; }
 
-            static Attribute[] Attributes(Property p)
+            static Attribute[] AttributesOf(Property p)
             {
-                var list = new List<Attribute> { new CategoryAttribute(p.Category), new DescriptionAttribute(p.Description) };
+                var list = new List<Attribute> { p.Category == "" ? CategoryAttribute.Default : new CategoryAttribute(p.Category), new DescriptionAttribute(p.Description) };
                 if (p.Editor != null) list.Add(new EditorAttribute(p.Editor, typeof(UITypeEditor)));
                 return list.ToArray();
             }
@@ -188,18 +187,17 @@ namespace LotusAPI
             return JsonUtils.Read<Dictionary<string, string>>(Json.ReadFromFile(file)) ?? new Dictionary<string, string>();
         }
 
+        /// <summary>Takes the type-info files of this folder from now on.</summary>
         public static void LoadTypeInfo(string dir)
         {
             currentDir = dir;
             infos.Clear();
-            if (Directory.Exists(dir))
-                foreach (var f in Directory.GetFiles(dir, "*.json")) infos[Path.GetFileNameWithoutExtension(f)] = ReadNames(f);
         }
 
-        /// <summary>Shows the type's properties under the names read for it; a property without one is added under its own name.</summary>
+        /// <summary>Shows the type's properties under the names in its file; a property without one is added under its own name.</summary>
         public static void SetPropertyInfo(Type type)
         {
-            if (!infos.TryGetValue(type.Name, out var names)) infos[type.Name] = names = new Dictionary<string, string>();
+            var names = infos[type.Name] = ReadNames(GetCurrentTypeInfoFilePath(type.Name));
             foreach (PropertyDescriptor p in TypeDescriptor.GetProperties(type))
                 if (!names.ContainsKey(p.Name)) names[p.Name] = p.DisplayName;
             TypeDescriptor.AddProvider(new NameProvider(type, names), type);

@@ -111,6 +111,7 @@ namespace WELDEFEN.App.Multiview3DAlign
                 lbResult.Text = result.OK ? "OK" : "NG";
                 lbResult.ForeColor = Global.ChartColorMap[lbResult.Text];
                 Refresh();
+                Application.DoEvents();
                 result.ScreenShot = new Bitmap(Width, Height);
                 using (var g = Graphics.FromImage(result.ScreenShot)) g.CopyFromScreen(Location, Point.Empty, Size);
                 result.Save();
