@@ -17,7 +17,6 @@ namespace LotusAPI.Data
 
         public object this[string column]
         {
-            get { return Values.TryGetValue(column, out var v) ? v : null; }
             set
             {
                 if (!columns.Contains(column)) throw new ArgumentException($"No column '{column}'.");
