@@ -20,6 +20,7 @@ namespace Multiview3DAlign.Tests
             Assert.Equal(0.5, (double)Global.Setting.MaxError);
             Assert.Equal(ResultViewMode.Points, (ResultViewMode)Global.Setting.ResultView);
             Assert.Contains("UpperLimit", File.ReadAllText(Global.GeneralSettingFile));
+            Assert.Null(TypeDescriptor.GetProperties(Global.Setting)["CarModelOpacity"].GetEditor(typeof(System.Drawing.Design.UITypeEditor)));
 
             var stl = TestData.Write("car.stl", "solid car\nfacet normal 0 0 1\nouter loop\nvertex 0 0 0\nvertex 1 0 0\nvertex 0 1 0\nendloop\nendfacet\nendsolid car\n");
             Global.Setting.CarModelFile.Value = stl;

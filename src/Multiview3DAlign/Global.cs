@@ -170,7 +170,7 @@ namespace WELDEFEN.App.Multiview3DAlign
     = new Property_<Color>(Color.White, typeof(ColorEditor), WriteProtectionType.Admin);
 
             public Property_<int> CarModelOpacity { get; }
-    = new Property_<int>(10, typeof(StlFileLocationEditor));
+    = new Property_<int>(10);
 
 
 
