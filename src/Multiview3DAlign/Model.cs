@@ -58,11 +58,11 @@ namespace WELDEFEN.App.Multiview3DAlign
                 Offsets = new[] { Offset0, Offset1, Offset2, Offset3 };
 
                 Logger.Debug($"Initializing model [{ToString()}]...");
-                Pointclouds = new Pointcloud[4];
+                Pointclouds = new Pointcloud[Global.ScannerCount];
                 var fs = Directory.GetFiles(ModelDir, "*.ply");
                 Array.Sort(fs);
-                if (fs.Length != 4) throw new Exception($"Model[{ToString()}] Invalid model directory!");
-                for (int i = 0; i < 4; i++)
+                if (fs.Length != Global.ScannerCount) throw new Exception($"Model[{ToString()}] Invalid model directory!");
+                for (int i = 0; i < Global.ScannerCount; i++)
                     Pointclouds[i] = new Pointcloud(GObject.ReadPLY(fs[i]));
                 CombinedCloud = null;
             }
