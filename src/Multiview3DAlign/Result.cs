@@ -161,7 +161,7 @@ namespace WELDEFEN.App.Multiview3DAlign
                     r["RX"] = (float)pose.Rx;
                     r["RY"] = (float)pose.Ry;
                     r["RZ"] = (float)pose.Rz;
-                    for (int i = 0; i < 14; i++)
+                    for (int i = 0; i < DB.ViewCount; i++)
                     {
                         if (Hccs.Count > i && Fits.Count > i)
                         {
